@@ -579,6 +579,7 @@ namespace DG.Resources
         {
             foreach (KeyValuePair<string, string> kvp in _dctMissingKeys)
             {
+                System.Diagnostics.Trace.WriteLine(kvp.Key);
             }
         }
 
@@ -612,7 +613,7 @@ namespace DG.Resources
             if(!CustomGetString(sParent, sKey, out sOutput))
             if (!CultureGetString(ResourceLib.commonstrings, sParent, sKey, out sOutput))
             {
-                
+                LogMissingKey(sKey);
                 sOutput = "[" + sKey + "]";
             }
 
