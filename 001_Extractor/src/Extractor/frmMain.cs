@@ -10,6 +10,7 @@ using System.IO;
 using System.Net;
 using System.ServiceProcess;
 using Microsoft.Web.Administration;
+using Application = System.Windows.Forms.Application;
 using System.Threading;
 
 namespace Extractor
@@ -21,6 +22,8 @@ namespace Extractor
         public frmMain()
         {
             InitializeComponent();
+            // Under Mono an auto-sized form shrinks to the width of its first column; keep the designed size.
+            this.AutoSize = false;
         }
 
         int PANEL_START = 0;
@@ -1487,7 +1490,7 @@ namespace Extractor
                 {
                     InstallData data = new InstallData(
                             this.install.trackingPrefix,
-                            DateTime.Now.ToString("mm-dd-yyyy hh-mm-ss tt"),
+                            DateTime.Now.ToString("MM-dd-yyyy hh-mm-ss tt"),
                             this.txtInstallLocation.Text,
                             this.optAllUsers.Checked ? "admin" : "user",
                             "",
