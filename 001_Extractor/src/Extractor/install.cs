@@ -400,12 +400,18 @@ namespace Extractor
 
         public void Install(BackgroundWorker worker, InstallData data)
         {
+            Run(worker, GetString("installing", "Installing") + " " + data.Target, delegate { RunInstall(data); });
+        }
+
+        /// <summary>Runs one action on the worker; what it throws counts in Errors.</summary>
+        private void Run(BackgroundWorker worker, string sMessage, Action action)
+        {
             _worker = worker;
             Errors = 0;
-            ReportProgress(0, GetString("installing", "Installing") + " " + data.Target);
+            ReportProgress(0, sMessage);
             try
             {
-                RunInstall(data);
+                action();
             }
             catch (Exception ex)
             {
@@ -415,7 +421,6 @@ namespace Extractor
 
         private void RunInstall(InstallData data)
         {
-
             if (!CheckPreconditions() || !AcceptEula())
             {
                 Errors++;
@@ -688,17 +693,7 @@ namespace Extractor
 
         public void UnInstall(BackgroundWorker worker, InstallData data)
         {
-            _worker = worker;
-            Errors = 0;
-            ReportProgress(0, GetString("uninstalling", "Removing") + " " + data.Target);
-            try
-            {
-                RunUnInstall(data);
-            }
-            catch (Exception ex)
-            {
-                Fail(ex.Message);
-            }
+            Run(worker, GetString("uninstalling", "Removing") + " " + data.Target, delegate { RunUnInstall(data); });
         }
 
         private void RunUnInstall(InstallData data)
