@@ -110,6 +110,7 @@ namespace Tests
             {
                 Engine.Forget(map);
                 Directory.Delete(data.Target, true);
+                File.Delete(Path.Combine(Desktop, "Sample Readme.url"));
             }
         }
 

@@ -612,7 +612,8 @@ namespace Extractor
                 {
                     try
                     {
-                        oWebClient.DownloadFile(args.URL, sInstallFile);
+                        // The task form raises DownloadProgressChanged; the plain DownloadFile never does.
+                        oWebClient.DownloadFileTaskAsync(args.URL, sInstallFile).GetAwaiter().GetResult();
                     }
                     catch (Exception ex)
                     {

@@ -32,8 +32,14 @@ namespace Extractor
             UpdateMessage(sNewStepMessage);
         }
 
+        /// <summary>Shows the message; a call from another thread is handed to the form's thread.</summary>
         public void UpdateMessage(string sMessage)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new System.Action<string>(UpdateMessage), sMessage);
+                return;
+            }
             lblMessage.Text = sMessage;
             Application.DoEvents();
         }

@@ -485,7 +485,7 @@ namespace Extractor
                     return false;
                 }
 
-                DownloadEventArgs args = new DownloadEventArgs(Environment.ExpandEnvironmentVariables(GetString(c.url)), sMessage);
+                DownloadEventArgs args = new DownloadEventArgs(c.url, sMessage);
                 Raise(Download, args);
                 if (args.Cancel)
                 {
