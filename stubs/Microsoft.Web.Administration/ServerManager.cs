@@ -53,7 +53,7 @@ namespace Microsoft.Web.Administration
                 pool.AutoStart = (bool)e.Attribute("autoStart");
                 pool.QueueLength = (long)e.Attribute("queueLength");
                 pool.ProcessModel.IdentityType = (ProcessModelIdentityType)Enum.Parse(typeof(ProcessModelIdentityType), (string)e.Attribute("identityType"));
-                pool.ProcessModel.IdleTimeout = TimeSpan.Parse((string)e.Attribute("idleTimeout"));
+                pool.ProcessModel.IdleTimeout = (TimeSpan)e.Attribute("idleTimeout");
             }
             foreach (XElement e in root.Elements("site"))
             {

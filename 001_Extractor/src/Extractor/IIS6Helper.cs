@@ -71,10 +71,8 @@ namespace Extractor
 							if(site.Properties["ServerBindings"].Value.ToString() == "System.Object[]")
 							{
 								object [] servers = (object[])site.Properties["ServerBindings"].Value;
-								// The loop starts at index 1 and returns on its first pass, so
-								// only the second binding is used, and a single-element array
-								// falls through to "".
-								for(int f=1; f<servers.Length; f++)
+								// Returns on its first pass, so the first binding gives the URL.
+								for(int f=0; f<servers.Length; f++)
 								{
 									string serverAndPort = servers[f].ToString();
 									string server = serverAndPort.Substring(0, serverAndPort.LastIndexOf(":"));
@@ -380,6 +378,7 @@ namespace Extractor
 			// Argument 1 makes the folder an application running in its own pool rather than
 			// in-process.
 			newVDir.Invoke("AppCreate", new object[] {1});
+			EnsureDotNetVersion(newVDir, fw);
 			newVDir.CommitChanges();
 
 			return true;

@@ -347,10 +347,17 @@ namespace Extractor
             if (handler == null)
                 return;
             FormBackgroundWorker worker = _worker as FormBackgroundWorker;
-            if (worker != null)
-                worker.Invoke(handler, this, args);
-            else
-                handler.DynamicInvoke(this, args);
+            try
+            {
+                if (worker != null)
+                    worker.Invoke(handler, this, args);
+                else
+                    handler.DynamicInvoke(this, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
         }
 
         public void ReportProgress(string sMessage)
