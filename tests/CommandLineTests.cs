@@ -50,26 +50,22 @@ namespace Tests
             }
         }
 
-        /// <summary>Runs frmMain.Run; each dialog it shows is answered with dialogAnswer, and the wizard is closed once it is done or watch says so.</summary>
+        /// <summary>Runs frmMain.Run, answering its dialogs, and closes the wizard once it is done or watch says so.</summary>
         static int RunWizard(Dictionary<string, object> args, DialogResult dialogAnswer, Func<frmMain, bool> watch, List<string> dialogs)
         {
+            Timer answers = Engine.AnswerDialogs(delegate { return dialogAnswer; }, dialogs);
             Timer timer = new Timer();
             timer.Interval = 100;
             timer.Tick += delegate
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                foreach (frmMain frm in Application.OpenForms.OfType<frmMain>().ToList())
                 {
-                    if (!(f is frmMain))
-                    {
-                        dialogs.Add(f.GetType().Name);
-                        f.DialogResult = dialogAnswer;
-                        continue;
-                    }
-                    Button next = (Button)typeof(frmMain).GetField("cmdNext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-                    if (watch((frmMain)f) || (next.Enabled && next.Text == "Close"))
+                    Button next = (Button)typeof(frmMain).GetField("cmdNext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
+                    if (watch(frm) || (next.Enabled && next.Text == "Close"))
                     {
                         timer.Stop();
-                        f.Close();
+                        answers.Stop();
+                        frm.Close();
                     }
                 }
             };

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Extractor;
 using Microsoft.Win32;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Tests
 {
@@ -65,6 +68,26 @@ namespace Tests
                 }
             }
             form.Dispose();
+        }
+
+        /// <summary>Answers each dialog that frmMain opens with what answer gives, and records its type name.</summary>
+        public static Timer AnswerDialogs(Func<Form, DialogResult> answer, List<string> dialogs)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!(f is frmMain) && f.Visible)
+                    {
+                        dialogs.Add(f.GetType().Name);
+                        f.DialogResult = answer(f);
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
         }
 
         public static void Forget(install map)

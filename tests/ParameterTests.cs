@@ -9,7 +9,7 @@ namespace Tests
 {
     public class EulaAndParameterTests
     {
-        const string Map =
+        internal const string Map =
             "<install trackingPrefix='x' sourceType='embedded' source='payload.zip' eula='eula.txt'>" +
             "<component name='core' displaykey='core'><package name='main' custominstall='BraraNix.dll'>" +
             "<parameter name='ReportLocation' type='folder' required='true' value=''/>" +
@@ -17,14 +17,14 @@ namespace Tests
             "<xmlvalue file='app.config' xpath=\"/configuration/appSettings/add[@key='ReportLocation']/@value\" value='[ReportLocation]'/>" +
             "</package></component></install>";
 
-        static string ReportLocation(InstallData data)
+        internal static string ReportLocation(InstallData data)
         {
             XmlDocument config = new XmlDocument();
             config.Load(Path.Combine(data.Target, "app.config"));
             return config.SelectSingleNode("/configuration/appSettings/add[@key='ReportLocation']/@value").Value;
         }
 
-        static void Clean(install map, InstallData data)
+        internal static void Clean(install map, InstallData data)
         {
             Engine.Forget(map);
             if (Directory.Exists(data.Target))

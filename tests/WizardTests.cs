@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Extractor;
@@ -33,21 +34,8 @@ namespace Tests
             ((TextBox)Field(frm, "txtInstallLocation")).Text = sTarget;
             ((RadioButton)Field(frm, "optInstall")).Checked = true;
 
-            int iMessages = 0;
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form f in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
-                {
-                    if (f != frm)
-                    {
-                        iMessages++;
-                        f.Close();
-                    }
-                }
-            };
-            timer.Start();
+            List<string> dialogs = new List<string>();
+            Timer timer = Engine.AnswerDialogs(delegate { return DialogResult.OK; }, dialogs);
             try
             {
                 typeof(frmMain).GetMethod("Finish", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, null);
@@ -58,9 +46,40 @@ namespace Tests
                 frm.Dispose();
             }
 
-            Assert.Equal(1, iMessages);
+            Assert.Single(dialogs);
             Assert.False((bool)Field(frm, "_bFinishResult"));
             Assert.False(Directory.Exists(sTarget));
+        }
+
+        [Fact]
+        public void WizardInstallShowsTheEulaThenAsksAgainForAnEmptyRequiredParameter()
+        {
+            install map = Engine.Load(EulaAndParameterTests.Map);
+            InstallData data = Engine.Data(map, "core");
+            parameter p = map.Components["core"].Packages[0].Parameters[0];
+            frmMain frm = new frmMain();
+            frm.Show();
+            Application.DoEvents();
+            List<string> dialogs = new List<string>();
+            Timer timer = Engine.AnswerDialogs(delegate(Form f)
+            {
+                if (dialogs.Count == 4)
+                    p.Value = Path.GetTempPath();
+                return f is frmEULA ? DialogResult.Yes : DialogResult.OK;
+            }, dialogs);
+            try
+            {
+                Assert.True((bool)typeof(frmMain).GetMethod("ExecuteInstall", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { install.InstallAction.Install, map, data }));
+                Assert.Equal("frmEULA,frmParameters,frmParameters", string.Join(",", dialogs.Where(d => d.StartsWith("frm"))));
+                Assert.Equal(4, dialogs.Count);
+                Assert.Equal(Path.GetTempPath(), EulaAndParameterTests.ReportLocation(data));
+            }
+            finally
+            {
+                timer.Stop();
+                frm.Dispose();
+                EulaAndParameterTests.Clean(map, data);
+            }
         }
     }
 }
