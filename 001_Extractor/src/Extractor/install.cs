@@ -639,11 +639,9 @@ namespace Extractor
                 int iSlash = x.xpath.LastIndexOf('/');
                 XmlNode parent = doc.SelectSingleNode(x.xpath.Substring(0, iSlash));
                 string sStep = x.xpath.Substring(iSlash + 1);
-                if (parent == null)
-                    throw new ApplicationException("No node at " + x.xpath);
-                if (sStep.StartsWith("@"))
+                if (parent != null && sStep.StartsWith("@"))
                     node = parent.Attributes.Append(doc.CreateAttribute(sStep.Substring(1)));
-                else
+                else if (parent != null)
                     node = parent.AppendChild(doc.CreateElement(sStep));
             }
             if (node == null)
