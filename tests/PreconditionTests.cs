@@ -13,7 +13,7 @@ namespace Tests
                 "<install trackingPrefix='x' sourceType='embedded' source='payload.zip'>" +
                 "<string key='need' value='The prerequisite is missing.'/>" +
                 "<condition check='existscontains' tag='Installed' response='exit' displayKey='need'/>" +
-                "<condition check='exists' tag='" + sTag + "' response='" + sResponse + "' url='http://localhost:1/p.sh' displayKey='need'/>" +
+                "<condition check='exists' tag='" + sTag + "' response='" + sResponse + "' url='http://localhost:1/p.exe' displayKey='need'/>" +
                 "<component name='docs' displaykey='docs'><package name='p'><copy source='docs/' target=''/></package></component></install>");
         }
 
@@ -64,8 +64,8 @@ namespace Tests
         [Fact]
         public void MissingPathWithDownloadGoesOnUnlessCancelled()
         {
-            Check("/no-such-prerequisite", "download", false, "download:http://localhost:1/p.sh The prerequisite is missing.", true);
-            Check("/no-such-prerequisite", "download", true, "download:http://localhost:1/p.sh The prerequisite is missing.", false);
+            Check("/no-such-prerequisite", "download", false, "download:http://localhost:1/p.exe The prerequisite is missing.", true);
+            Check("/no-such-prerequisite", "download", true, "download:http://localhost:1/p.exe The prerequisite is missing.", false);
         }
     }
 }
