@@ -87,6 +87,26 @@ namespace Tests
         }
 
         [Fact]
+        public void NegatedComponentIsLeftOutWithoutAPreviousInstall()
+        {
+            string sConfig = _sTarget + "-iis.xml";
+            Environment.SetEnvironmentVariable("IIS_STANDIN_CONFIG", sConfig);
+            try
+            {
+                Assert.Equal(0, Extractor("/InstallDir:" + _sTarget + " /Components:core,web- /QuietInstall /AcceptEULA", Path.GetTempPath()));
+
+                Assert.True(File.Exists(Path.Combine(_sTarget, "app.exe")));
+                Assert.False(Directory.Exists(Path.Combine(_sTarget, "web")));
+                Assert.Null(new Microsoft.Web.Administration.ServerManager().Sites[0].Applications["/sample"]);
+                Assert.Equal("core", Assert.Single(install.GetPreviousInstallList(Sample)).Components);
+            }
+            finally
+            {
+                File.Delete(sConfig);
+            }
+        }
+
+        [Fact]
         public void QuietInstallWithAFailingDirectiveRollsBackAndReturnsMinusOne()
         {
             Directory.CreateDirectory(_sTarget);

@@ -309,7 +309,7 @@ namespace Extractor
                             && !bContainer
                             )
                         {
-                            if (bNegateInstall && dctComponents.ContainsKey(sName))
+                            if (bNegateInstall)
                             {
                                 Trace(sComponent + ": remove");
                                 dctComponents[sName] = "skip";
