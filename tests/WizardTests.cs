@@ -52,6 +52,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ClickedUserContextButtonEndsCheckedAndTheOtherUnchecked()
+        {
+            frmMain frm = new frmMain();
+            frm.Show();
+            Application.DoEvents();
+            RadioButton optAllUsers = (RadioButton)Field(frm, "optAllUsers");
+            RadioButton optThisUser = (RadioButton)Field(frm, "optThisUser");
+            try
+            {
+                optThisUser.PerformClick();
+                Assert.True(optThisUser.Checked && !optAllUsers.Checked);
+                optAllUsers.PerformClick();
+                Assert.True(optAllUsers.Checked && !optThisUser.Checked);
+            }
+            finally
+            {
+                frm.Dispose();
+            }
+        }
+
+        [Fact]
         public void WizardInstallShowsTheEulaThenAsksAgainForAnEmptyRequiredParameter()
         {
             install map = Engine.Load(EulaAndParameterTests.Map);

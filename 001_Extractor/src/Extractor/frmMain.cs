@@ -888,12 +888,12 @@ namespace Extractor
             RadioButton radio = (RadioButton)sender;
             if (!radio.Equals(optAllUsers))
             {
-                radio.Checked = !radio.Checked;
+                radio.Checked = true;
                 this.optAllUsers.Checked = !radio.Checked;
             }
             else
             {
-                radio.Checked = !radio.Checked;
+                radio.Checked = true;
                 this.optThisUser.Checked = !radio.Checked;
             }
         }
