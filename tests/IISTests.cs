@@ -51,6 +51,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FrameworkThatNoPoolRunsGetsASavedPoolThatTheNextFolderShares()
+        {
+            IISHelper iis = IISHelperClass.Create();
+            iis.CreateApplicationFolder("Default Web Site", "legacy", "/srv/legacy", FrameworkVersion.v2_0);
+            iis.CreateApplicationFolder("Default Web Site", "legacy2", "/srv/legacy2", FrameworkVersion.v2_0);
+
+            ServerManager sm = new ServerManager();
+            Assert.Equal("v2.0", sm.ApplicationPools["legacy AppPool"].ManagedRuntimeVersion);
+            Assert.Equal("legacy AppPool", sm.Sites[0].Applications["/legacy"].ApplicationPoolName);
+            Assert.Equal("legacy AppPool", sm.Sites[0].Applications["/legacy2"].ApplicationPoolName);
+            Assert.Equal(2, sm.ApplicationPools.Count);
+        }
+
+        [Fact]
         public void CreateWebsiteChecksPortAndAddress()
         {
             IISHelper iis = IISHelperClass.Create(7);

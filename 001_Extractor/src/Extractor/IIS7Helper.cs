@@ -187,7 +187,7 @@ namespace Extractor
 			
 			// The result is always true, so this branch always commits. The id returned is the
 			// parent site's id, not an id for the new folder.
-			if(privCreateApplicationFolder(ref siteParent, sApplicationFolderName, sSitePhysicalFileRoot, fw))
+			if(privCreateApplicationFolder(sm, ref siteParent, sApplicationFolderName, sSitePhysicalFileRoot, fw))
 			{
 				sm.CommitChanges();
 				return (int)siteParent.Id;
@@ -276,7 +276,7 @@ namespace Extractor
 			
 			// The runtime is set before the commit, so the pool change is saved together with the
 			// new site.
-			EnsureDotNetVersion(site.Applications["/"], fw);
+			EnsureDotNetVersion(serverManager, site.Applications["/"], fw);
 
 			serverManager.CommitChanges();
 			return (int)site.Id;
@@ -286,13 +286,13 @@ namespace Extractor
 		/// Removes any existing folder of the same name first, so a re-run replaces it instead of
 		/// failing on a duplicate path.
 		/// </summary>
-		private bool privCreateApplicationFolder(ref Site siteParent, string sApplicationFolderName, string sSitePhysicalFileRoot, FrameworkVersion fw)
+		private bool privCreateApplicationFolder(ServerManager serverManager, ref Site siteParent, string sApplicationFolderName, string sSitePhysicalFileRoot, FrameworkVersion fw)
 		{
 			privRemoveApplicationFolder(siteParent, sApplicationFolderName);
 			
 			Application newApp = siteParent.Applications.Add("/" + sApplicationFolderName, sSitePhysicalFileRoot);
 
-			EnsureDotNetVersion(newApp, fw);
+			EnsureDotNetVersion(serverManager, newApp, fw);
 			
 			return true;
 		}
@@ -330,12 +330,11 @@ namespace Extractor
 		}
 
 		/// <summary>
-		/// Opens a second ServerManager, separate from the one that owns app. Enum names map to
-		/// runtime strings, so v4_0 becomes "v4.0".
+		/// Works on serverManager, the one that owns app, so that its commit saves a new pool
+		/// together with app. Enum names map to runtime strings, so v4_0 becomes "v4.0".
 		/// </summary>
-		private void EnsureDotNetVersion(Application app, FrameworkVersion fw)
+		private void EnsureDotNetVersion(ServerManager serverManager, Application app, FrameworkVersion fw)
 		{
-			ServerManager serverManager = new ServerManager();
 			string sPoolName = string.IsNullOrEmpty(app.ApplicationPoolName)
 				? serverManager.ApplicationDefaults.ApplicationPoolName			
 				: app.ApplicationPoolName;
