@@ -129,7 +129,7 @@ namespace Tests
         [Fact]
         public void AutoCompSelectsByTagOrTheDefaultAndQuestionMarkLeavesTheBoxToTheUser()
         {
-            Assert.Equal("core,web?", Sample.GetAutoCompDirectives("server"));
+            Assert.Equal("core,web?,docs??", Sample.GetAutoCompDirectives("server"));
             Assert.Equal("core,docs", Sample.GetAutoCompDirectives("nosuchtag"));
             Assert.Equal("", Engine.Load("<install/>").GetAutoCompDirectives("server"));
 

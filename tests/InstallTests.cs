@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.AccessControl;
 using System.Xml;
 using Extractor;
 using Xunit;
@@ -137,6 +138,16 @@ namespace Tests
                 Engine.Forget(map);
                 Directory.Delete(data.Target, true);
             }
+        }
+
+        [Fact]
+        public void AMisspelledRightOrAccessTypeStopsTheMapInsteadOfDroppingTheRule()
+        {
+            string sMap = "<install trackingPrefix='x'><component name='c' displaykey='c'><package name='p'>" +
+                "<path path='logs' security='Users:Modify:{0}'/></package></component></install>";
+            pathdirective pd = (pathdirective)Engine.Load(string.Format(sMap, "Deny")).Components["c"].Packages[0].Directives[0];
+            Assert.Equal(AccessControlType.Deny, Assert.Single(pd.Security).AccessControlType);
+            Assert.Throws<ApplicationException>(() => Engine.Load(string.Format(sMap, "Dny")));
         }
     }
 }

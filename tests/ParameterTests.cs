@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using Extractor;
 using Xunit;
@@ -138,6 +141,33 @@ namespace Tests
             finally
             {
                 Clean(map, data);
+            }
+        }
+
+        [Fact]
+        public void ListTrueFalseAndIntegerEditorsShowTheValueAndSaveTheChoice()
+        {
+            List<parameter> ps = new List<parameter>();
+            foreach (string[] a in new[] { new[] { "Mode", "list", "fast" }, new[] { "Flag", "truefalse", "False" }, new[] { "Count", "integer", "250" } })
+            {
+                parameter p = new parameter();
+                p.name = a[0];
+                p.type = (parameter.enmParameterType)Enum.Parse(typeof(parameter.enmParameterType), a[1]);
+                p.Value = a[2];
+                p.options = "slow, fast";
+                ps.Add(p);
+            }
+            using (ParameterListCtrl ctrl = new ParameterListCtrl())
+            {
+                ctrl.DataSource = ps;
+                ComboBox mode = (ComboBox)ctrl.Controls.Find("Mode", true)[0];
+                Assert.Equal("fast", mode.SelectedItem);
+                Assert.Equal(250, ((NumericUpDown)ctrl.Controls.Find("Count", true)[0]).Value);
+
+                mode.SelectedIndex = 0;
+                ((ComboBox)ctrl.Controls.Find("Flag", true)[0]).SelectedIndex = 0;
+                typeof(ParameterListCtrl).GetMethod("ctrl_SyncBack", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ctrl, new object[] { mode, EventArgs.Empty });
+                Assert.Equal(new[] { "slow", "True", "250" }, ps.Select(p => p.Value).ToArray());
             }
         }
     }

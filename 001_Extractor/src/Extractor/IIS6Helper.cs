@@ -81,7 +81,7 @@ namespace Extractor
 									
 									string hostheader = serverAndPort.Substring(serverAndPort.LastIndexOf(":") + 1);
 									if(hostheader.Length > 0)
-										return "http://" + hostheader + "/";
+										return "http://" + hostheader + server.Substring(server.LastIndexOf(":")) + "/";
 									return "http://" + server + "/";
 								}
 							}
@@ -145,9 +145,9 @@ namespace Extractor
 
 		public long CreateBasicWebsite(string sSiteName, string sSitePhysicalFileRoot, FrameworkVersion fw)
 		{
-			// This is the metabase's way of saying every address, with the "Default" host header;
-			// the URL code maps "Default" back to localhost.
-			return privCreateWebsite(sSiteName, "(All Unassigned)", "80", "Default", sSitePhysicalFileRoot, fw);
+			// An empty address and host header bind every address with no host header; the URL code
+			// maps the empty host header to localhost.
+			return privCreateWebsite(sSiteName, "", "80", "", sSitePhysicalFileRoot, fw);
 		}
 
 		public long CreateWebsite(string sSiteName, string sIPAddress, string sPort, string sHostHeaderName, string sSitePhysicalFileRoot, FrameworkVersion fw)
@@ -341,9 +341,8 @@ namespace Extractor
 			siteVDir.Invoke("Put", new object[] {"ServerSize", 1});
 			siteVDir.Invoke("SetInfo", new object[0]);
 			
-			// The site node always gets v2.0 script maps. The requested fw goes only to the Root
-			// folder below.
-			EnsureDotNetVersion(siteVDir, FrameworkVersion.v2_0);
+			// The site node and its Root folder below both get the requested fw.
+			EnsureDotNetVersion(siteVDir, fw);
 			
 			if(privCreateApplicationFolder(ref siteVDir, "Root", sSitePhysicalFileRoot, fw))
 			{
@@ -372,8 +371,8 @@ namespace Extractor
 			newVDir.Properties["Path"][0] = sSitePhysicalFileRoot;
 			newVDir.Properties["EnableDirBrowsing"][0] = false;
 			newVDir.Properties["AccessRead"][0] = true;
-			newVDir.Properties["AccessExecute"][0] = true;
-			newVDir.Properties["AccessWrite"][0] = true;
+			newVDir.Properties["AccessExecute"][0] = false;
+			newVDir.Properties["AccessWrite"][0] = false;
 			newVDir.Properties["AccessScript"][0] = true;
 			// Argument 1 makes the folder an application running in its own pool rather than
 			// in-process.
@@ -395,7 +394,7 @@ namespace Extractor
 				string v1 = "1.0.3705";
 				string v2 = "1.1.4322";
 				string v3 = "2.0.50727";
-				string v4 = "v4.0.30319";
+				string v4 = "4.0.30319";
 				for(int i=0;i<site.Properties["ScriptMaps"].Count;++i)
 				{
 					if(fw == FrameworkVersion.v2_0)

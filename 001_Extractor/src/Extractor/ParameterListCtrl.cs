@@ -122,7 +122,7 @@ namespace Extractor
                         ctrl = new ComboBox();
                         ((ComboBox)ctrl).Items.Add("True");
                         ((ComboBox)ctrl).Items.Add("False");
-                        ((ComboBox)ctrl).SelectedText = p.Value;
+                        ((ComboBox)ctrl).Text = p.Value;
                         break;
                     case parameter.enmParameterType.check:
                         ctrl = new CheckBox();
@@ -135,9 +135,11 @@ namespace Extractor
                     case parameter.enmParameterType.integer:
                         ctrl = new NumericUpDown();
                         int ival = 0;
-                        // If parsing fails, the value is 0. A value outside the NumericUpDown's
-                        // default range of 0 to 100 throws when assigned.
+                        // If parsing fails, the value is 0. The range is widened first, so any int
+                        // fits.
                         int.TryParse(p.Value, out ival);
+                        ((NumericUpDown)ctrl).Minimum = int.MinValue;
+                        ((NumericUpDown)ctrl).Maximum = int.MaxValue;
                         ((NumericUpDown)ctrl).Value = ival;
                         break;
                     case parameter.enmParameterType.list:
@@ -149,7 +151,7 @@ namespace Extractor
                         {
                             ((ComboBox)ctrl).Items.Add(o.Trim());
                         }
-                        ((ComboBox)ctrl).SelectedText = p.Value.Trim();
+                        ((ComboBox)ctrl).Text = p.Value.Trim();
                         break;
                     case parameter.enmParameterType.file:
                         ctrl = new WrapperPanel("FileBrowser");
@@ -211,7 +213,7 @@ namespace Extractor
                         vals.Add(ctrl.Name, ctrl.Text);
                         break;
                     case parameter.enmParameterType.list:
-                        vals.Add(ctrl.Name, ((ComboBox)ctrl).SelectedText);
+                        vals.Add(ctrl.Name, ((ComboBox)ctrl).Text);
                         break;
                     case parameter.enmParameterType.integer:
                         vals.Add(ctrl.Name, ((NumericUpDown)ctrl).Value.ToString());
@@ -220,7 +222,7 @@ namespace Extractor
                         vals.Add(ctrl.Name, ((CheckBox)ctrl).Checked ? "True" : "False");
                         break;
                     case parameter.enmParameterType.truefalse:
-                        vals.Add(ctrl.Name, ((ComboBox)ctrl).SelectedText);
+                        vals.Add(ctrl.Name, ((ComboBox)ctrl).Text);
                         break;
                     case parameter.enmParameterType.time:
                         // Written as 12-hour en-US text, so 14:05 becomes "02:05 PM". Seconds are

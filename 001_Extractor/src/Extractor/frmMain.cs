@@ -297,7 +297,7 @@ namespace Extractor
 
                         string s = sComponent.Trim();
                         bool bConfirmSingle = bAutoComp && s.EndsWith("?");
-                        s = s.TrimEnd('?');
+                        s = s.EndsWith("?") ? s.Substring(0, s.Length - 1) : s;
                         bool bContainer = bAutoComp && s.EndsWith("?");
                         s = s.TrimEnd('?');
                         bool bNegateInstall = s.EndsWith("-");

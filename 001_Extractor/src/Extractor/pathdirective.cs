@@ -18,8 +18,8 @@ namespace Extractor
         /// </summary>
         public void ParseSecurity(string security)
         {
-            // Cleared first, so a null or malformed string leaves the list empty rather than
-            // keeping old rules.
+            // Cleared first, so a null string leaves the list empty rather than keeping old rules.
+            // A right or access type that is not known throws, so no rule is dropped unseen.
             Security.Clear();
 
             try
@@ -46,10 +46,13 @@ namespace Extractor
 
                         }
                     }
-                    catch { }
+                    catch (ArgumentException ex)
+                    {
+                        throw new ApplicationException("Bad security entry in the install map: " + s, ex);
+                    }
                 }
             }
-            catch { }
+            catch (NullReferenceException) { }
         }
 
         public void ParseAttributes(string attributes)

@@ -92,7 +92,9 @@ namespace DG.Common.Utils.Encryption
 
                     byte[] decryptBytes = new byte[encryptedBytes.Length];
 
-                    cs.Read(decryptBytes, 0, decryptBytes.Length);
+                    int iRead = 0, iCount;
+                    while ((iCount = cs.Read(decryptBytes, iRead, decryptBytes.Length - iRead)) > 0)
+                        iRead += iCount;
 
                     return UTF8Encoding.UTF8.GetString(decryptBytes).TrimEnd('\0');
                 }
