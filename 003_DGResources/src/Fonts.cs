@@ -11,6 +11,8 @@ namespace DG.Resources
   public static class Fonts
   {
       static PrivateFontCollection pfc;
+      // Each font buffer stays pinned as long as pfc, which reads it while it lives.
+      static System.Collections.Generic.List<GCHandle> pinnedFonts = new System.Collections.Generic.List<GCHandle>();
 
       /// <summary>
       /// This runs once, before the first call to EmbeddedFont, and loads all five files.
@@ -44,7 +46,7 @@ namespace DG.Resources
           }
           finally
           {
-              fonthandle.Free();
+              pinnedFonts.Add(fonthandle);
           }
       }
       public static Font EmbeddedFont(string sName, float emSize)
