@@ -25,6 +25,8 @@ namespace Tests
             File.WriteAllText(System.IO.Path.Combine(dir, "frmMnemonic.xml"),
                 "<Form name='frmMnemonic'><Controls><Control name='btnSave'><MnemonicPosition>2</MnemonicPosition></Control>" +
                 "<Control name='btnNone'><MnemonicPosition>1</MnemonicPosition></Control><Control name='btnLater'><MnemonicPosition>1</MnemonicPosition></Control></Controls></Form>");
+            Directory.CreateDirectory(dir.Replace("enUS", "enGB"));
+            File.WriteAllText(System.IO.Path.Combine(dir.Replace("enUS", "enGB"), "customstrings.xml"), "<root><parent name=''><string languagekey='Cancel' display='Halt'/></parent></root>");
         }
 
         public static void Ensure() { }
@@ -95,9 +97,11 @@ namespace Tests
         {
             try
             {
+                Assert.Equal("Stop", Strings.StringGet("", "Cancel"));
                 Strings.ChangeResourceCulture("en_GB");
                 Assert.Equal("en-GB", Global.CurrentResourceCultureName);
                 Assert.Equal("&OK", Strings.StringGet("", "OK"));
+                Assert.Equal("Halt", Strings.StringGet("", "Cancel"));
                 Strings.ChangeResourceCulture("xx-NOPE");
                 Assert.Equal("en-GB", Global.CurrentResourceCultureName);
             }
@@ -126,7 +130,7 @@ namespace Tests
         }
 
         [Fact]
-        public void OverrideFileMovesMnemonicsUntilAControlIsMissing()
+        public void OverrideFileMovesMnemonicsAndSkipsAMissingControl()
         {
             Form frm = new Form();
             frm.Name = "frmMnemonic";
@@ -139,7 +143,7 @@ namespace Tests
             Global.LocalizeCommit((object)frm);
 
             Assert.Equal("S&ave", btnSave.Text);
-            Assert.Equal("Later", btnLater.Text);
+            Assert.Equal("&Later", btnLater.Text);
         }
     }
 

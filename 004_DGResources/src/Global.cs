@@ -197,12 +197,12 @@ namespace DG.Resources
     {
       get
       {
-        // Resolved once and cached, including when it stays null. The order is the web request's
-        // mapped root, then the entry assembly's folder, then the working directory when running
+        // Resolved once and cached, including when it stays null. The order is the web
+        // application's root, then the entry assembly's folder, then the working directory when running
         // inside excel.exe.
         if (_sConfigRootPath == null) {
           if (System.Web.HttpContext.Current != null) {
-            _sConfigRootPath = System.Web.HttpContext.Current.Server.MapPath("");
+            _sConfigRootPath = System.Web.HttpContext.Current.Server.MapPath("~");
           }
           else if (Assembly.GetEntryAssembly() != null) {
             _sConfigRootPath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
@@ -504,10 +504,8 @@ namespace DG.Resources
 
           // iterate through the control overrides defined on the form in the XML
           foreach (Serialization.Control control in form.Controls) {
-            if (control.MnemonicPosition >= 0) {
-              // The dictionary indexer throws when the XML names a control not on the form. The
-              // catch below then ends the whole pass, so overrides listed after that entry are not
-              // applied.
+            // A control that the XML names but the form lacks is skipped.
+            if (control.MnemonicPosition >= 0 && dicControl.ContainsKey(control.name)) {
               ChangeMnemonic(dicControl[control.name], control.MnemonicPosition);
             }
           }
@@ -520,13 +518,12 @@ namespace DG.Resources
 
     static private void ChangeMnemonic(Control ctrl, int iNewPosition)
     {
-      if (ctrl != null && iNewPosition > -1) {
+      if (ctrl != null && iNewPosition > 0) {
         string sText = Strings.StripMnemonic(ctrl.Text);
         if (iNewPosition <= sText.Length) {
           // Text has any existing mnemonic stripped first, then '&' goes before the character at
           // one-based position iNewPosition. For Text "File" and position 1 the result is "&File".
-          // Position 0 passes the outer check but makes Insert get -1, which throws; that
-          // exception is swallowed by the caller.
+          // Position 0 changes nothing.
           ctrl.Text = sText.Insert(iNewPosition - 1, "&");
         }
       }

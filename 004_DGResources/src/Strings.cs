@@ -620,10 +620,9 @@ namespace DG.Resources
             for (int i = 0; i < args.Length; i++)
             {
                 // Placeholders look like <@01...>, numbered from 01 for args[0]; only the first
-                // match per number is replaced here, and args[i].ToString() throws on a null
-                // argument.
+                // match per number is replaced here, and a null argument gives "".
                 Regex r = new Regex(@"\<@" + (i + 1).ToString("00") + @".*?\>");
-                sOutput = r.Replace(sOutput, args[i].ToString(), 1);
+                sOutput = r.Replace(sOutput, Convert.ToString(args[i]), 1);
             }
 
             sOutput = LocalizationEncoder.Decode(sOutput);
@@ -782,11 +781,12 @@ namespace DG.Resources
                 settings.DtdProcessing = DtdProcessing.Ignore;
                 settings.XmlResolver = null;
 
-                // The custom strings file is read once per process: the list of named parents and
-                // the global (empty-name) strings are cached, and a missing file leaves both empty
-                // so later calls skip the file check.
-                if (_lstParentStrings == null)
+                // The custom strings file is read once per resource culture: the list of named
+                // parents and the global (empty-name) strings are cached, and a missing file leaves
+                // both empty so later calls skip the file check.
+                if (_lstParentStrings == null || _sCustomStringCulture != Global.CurrentResourceCultureName)
                 {
+                    _sCustomStringCulture = Global.CurrentResourceCultureName;
                     _sCustomStringPath = Path.Combine(Path.ConfigRootPath, "config");
                     // The culture folder name drops the dash, e.g. "en-US" gives
                     // config\enUS\customstrings.xml under the configuration root.
@@ -1165,6 +1165,7 @@ namespace DG.Resources
         private static Dictionary<string, string> _dctMissingKeys = new Dictionary<string, string>();
         private static string _sCustomStringPath = "";
         private static List<string> _lstParentStrings = null;
+        private static string _sCustomStringCulture = null;
         private static Dictionary<string, string> _dictGlobalStrings = null;
 
         #endregion
