@@ -123,24 +123,32 @@ namespace Tests
         }
 
         [Fact]
-        public void QuietInstallWithTheRequiredParameterEmptyFails()
+        public void AnEmptyReportLocationIsAskedAboutOrInAQuietInstallLetThrough()
         {
-            install map = Engine.Load(Map);
-            map.QuietInstall = true;
-            InstallData data = Engine.Data(map, "core");
-            map.Eula += delegate(object sender, install.EulaEventArgs args) { args.CancelInstall = false; };
-            bool bAsked = false;
-            map.Ask += delegate { bAsked = true; };
-            try
+            foreach (bool bQuiet in new bool[] { false, true })
             {
-                Engine.Run(map, install.InstallAction.Install, data);
-                Assert.Equal(1, map.Errors);
-                Assert.False(bAsked);
-                Assert.Empty(install.GetPreviousInstallList(map));
-            }
-            finally
-            {
-                Clean(map, data);
+                install map = Engine.Load(Map);
+                map.QuietInstall = bQuiet;
+                InstallData data = Engine.Data(map, "core");
+                map.Eula += delegate(object sender, install.EulaEventArgs args) { args.CancelInstall = false; };
+                int iCollected = 0;
+                map.CollectParameters += delegate(object sender, install.CollectParametersEventArgs args)
+                {
+                    args.Parameters[0].Value = ++iCollected == 1 ? "" : Path.GetTempPath();
+                };
+                List<string> asked = new List<string>();
+                map.Ask += delegate(object sender, install.AskEventArgs args) { asked.Add(args.Message); };
+                try
+                {
+                    Engine.Run(map, install.InstallAction.Install, data);
+                    Assert.True(map.Errors == 0, Engine.Reported);
+                    Assert.Equal(bQuiet ? 0 : 1, asked.Count);
+                    Assert.Equal(bQuiet ? "" : Path.GetTempPath(), ReportLocation(data));
+                }
+                finally
+                {
+                    Clean(map, data);
+                }
             }
         }
 

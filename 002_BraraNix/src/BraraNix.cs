@@ -12,10 +12,9 @@ namespace BraraNix
 				if (par.name == "ReportLocation")
 				{
 					String val = par.Value;
-                    // Checks both the raw value and its full path. Path.GetFullPath throws on
-                    // invalid characters, and an empty value fails the first check and then
-                    // throws.
-                    if (!Directory.Exists(val) && !Directory.Exists(Path.GetFullPath(val)))
+                    // Checks both the raw value and its full path. An empty value, or one with
+                    // invalid path characters, has no full path and counts as missing.
+                    if (!Directory.Exists(val) && (string.IsNullOrWhiteSpace(val) || val.IndexOfAny(Path.GetInvalidPathChars()) >= 0 || !Directory.Exists(Path.GetFullPath(val))))
                         if (output.OnAsk("Path does not exist: " + val + "  \nDo you want to change it?"))
 						{
                             // Answering yes fails validation so the setting can be fixed.
