@@ -37,14 +37,15 @@ public static class IISHelperClass
 	{
 		// A missing InetStp key means no install to detect, so this throws instead of guessing a
 		// version.
-		RegistryKey infKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\InetStp");
-		
-		if (infKey == null)
+		using (RegistryKey infKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\InetStp"))
 		{
-		    throw new ApplicationException("Can't detect IIS install.");
+			if (infKey == null)
+			{
+			    throw new ApplicationException("Can't detect IIS install.");
+			}
+			
+			return int.Parse(infKey.GetValue("MajorVersion").ToString());
 		}
-		
-		return int.Parse(infKey.GetValue("MajorVersion").ToString());
 	}
 }
 }

@@ -69,6 +69,8 @@ namespace Extractor
         /// </summary>
         private void SyncFromObject()
         {
+            for (int c = tableLayoutPanel1.Controls.Count - 1; c >= 0; c--)
+                tableLayoutPanel1.Controls[c].Dispose();
             tableLayoutPanel1.Controls.Clear();
 
             int i=0;
@@ -389,8 +391,8 @@ namespace Extractor
                 switch (_sPanelType)
                 {
                     case "FolderBrowser":
+                        using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
                         {
-                            FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
                             folderBrowserDialog.SelectedPath = this.txtValue.Text;
                             if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
                             {
@@ -399,8 +401,8 @@ namespace Extractor
                         }
                         break;
                     case "FileBrowser":
+                        using (OpenFileDialog f = new OpenFileDialog())
                         {
-                            OpenFileDialog f = new OpenFileDialog();
                             // No checks for an existing file or path, so the user can name a file
                             // that does not exist yet.
                             f.AddExtension = false;

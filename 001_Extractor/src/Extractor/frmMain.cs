@@ -475,6 +475,7 @@ namespace Extractor
                         iCount = source.Read(buffer, 0, buffer.Length);
                     }
                 }
+                source.Close();
             }
         }
 
@@ -527,7 +528,7 @@ namespace Extractor
                         args.CancelInstall = false;
                     }
 
-                    frmEULA.Close();
+                    frmEULA.Dispose();
                     frmEULA = null;
                 }
                 else
@@ -583,7 +584,11 @@ namespace Extractor
                 {
                     SaveFileDialog dlg = new SaveFileDialog();
                     dlg.FileName = sInstallFile;
-                    dlg.ShowDialog(this);
+                    if (dlg.ShowDialog(this) != DialogResult.OK)
+                    {
+                        args.Cancel = true;
+                        return;
+                    }
                     sInstallFile = dlg.FileName;
 
                     // Verify the directory
@@ -627,6 +632,7 @@ namespace Extractor
                     Application.DoEvents();
                     Thread.Sleep(1);
                 }
+                oWebClient.Dispose();
 
                 if (exThread != null)
                 {
@@ -684,6 +690,10 @@ namespace Extractor
                 {
                     MessageBox.Show(this, ex.Message);
                 }
+                finally
+                {
+                    p.Dispose();
+                }
             }
             finally
             {
@@ -722,6 +732,7 @@ namespace Extractor
                 if (dr == DialogResult.Cancel)
                 {
                     args.Cancel = true;
+                    frmParameters.Dispose();
                     return;
                 }
 
@@ -738,7 +749,10 @@ namespace Extractor
                 }
 
                 if (!bMissing)
+                {
+                    frmParameters.Dispose();
                     return;
+                }
             }
         }
         #endregion

@@ -113,6 +113,7 @@ namespace DG.Utils.Net
 		public CSocket Accept()
 		{
 			CSocket newSocket = new CSocket();
+			newSocket.Close();
 			newSocket._this = _this.Accept();
 
 			return newSocket;

@@ -100,7 +100,7 @@ namespace DG.Utils.Net.DGServer
             // Adding the error message if necessary
             if (this.ErrorMessage.Length > 0)
                 sRetVal =
-                    "<err>" + this.ErrorMessage + "</err>" + sRetVal;
+                    "<err>" + System.Security.SecurityElement.Escape(this.ErrorMessage) + "</err>" + sRetVal;
 
             sRetVal =
                 "<errcode>" + this.ErrorCode.ToString() + "</errcode>" + sRetVal;
