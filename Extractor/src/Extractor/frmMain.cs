@@ -220,11 +220,8 @@ namespace Extractor
                         InstallData data = (InstallData)item.Tag;
                         string[] rgPrevious = data.Components.Split(',');
 
-                        foreach (string sPreviousComponent in rgPrevious)
+                        foreach (string sComponentName in rgPrevious)
                         {
-
-                            string sComponentName = sPreviousComponent;
-
                             if (install.Components.ContainsKey(sComponentName)
                                && install.Components[sComponentName].requireadmin
                                && !install.IsAdministratorContext)
@@ -264,7 +261,7 @@ namespace Extractor
                     foreach (KeyValuePair<string, component> kvp in install.Components)
                     {
                         if (kvp.Value.defaultchecked &&
-                            ((kvp.Value.requireadmin && kvp.Value.requireadmin && install.IsAdministratorContext) || (!kvp.Value.requireadmin)))
+                            ((kvp.Value.requireadmin && install.IsAdministratorContext) || (!kvp.Value.requireadmin)))
                         {
                             Trace(kvp.Value.name + ": install");
                             dctComponents.Add(kvp.Value.name, "install");
@@ -291,10 +288,8 @@ namespace Extractor
 
                     Trace("Processing command line component directives...");
 
-                    foreach (string sComponentName in rgComponents)
+                    foreach (string sComponent in rgComponents)
                     {
-                        string sComponent = sComponentName;
-
                         string s = sComponent.Trim();
                         bool bConfirmSingle = bAutoComp && s.EndsWith("?");
                         s = s.EndsWith("?") ? s.Substring(0, s.Length - 1) : s;
@@ -713,9 +708,9 @@ namespace Extractor
                 args.Succeeded = true;
 
             }
-            catch (Exception InstallSiteException)
+            catch (Exception ex)
             {
-                DisplayError(InstallSiteException);
+                DisplayError(ex);
                 args.Succeeded = false;
             }
         }
@@ -816,7 +811,7 @@ namespace Extractor
             }
             catch (Exception ex)
             {
-                Debug.WriteLine((object)ex);
+                Debug.WriteLine(ex);
             }
         }
 
@@ -1295,7 +1290,7 @@ namespace Extractor
         private void UpdateSelectedComponents(install install, InstallData data)
         {
 
-            List<string> selectedCompontents = new List<string>();
+            List<string> selectedComponents = new List<string>();
 
             if (install != null)
                 install.ClearSelectedComponents();
@@ -1308,7 +1303,7 @@ namespace Extractor
 
                     if (chk.Checked)
                     {
-                        selectedCompontents.Add(chk.Tag.ToString());
+                        selectedComponents.Add(chk.Tag.ToString());
 
                         if (install != null)
                             install.SelectComponent(chk.Tag.ToString());
@@ -1319,7 +1314,7 @@ namespace Extractor
 
             if (data != null)
             {
-                data.Components = String.Join(",", selectedCompontents.ToArray());
+                data.Components = String.Join(",", selectedComponents.ToArray());
             }
         }
 
@@ -1452,8 +1447,7 @@ namespace Extractor
 
                         foreach (string sComponent in rgComponents)
                         {
-                            string sCurrentComponent = sComponent;
-                            theirMap.SelectComponent(sCurrentComponent);
+                            theirMap.SelectComponent(sComponent);
                         }
 
                         this.install.StateBagValueSet("InstallOverTop", bQuiet);
@@ -1490,8 +1484,7 @@ namespace Extractor
 
                     foreach (string sComponent in rgComponents)
                     {
-                        string sCurrentComponent = sComponent;
-                        theirMap.SelectComponent(sCurrentComponent);
+                        theirMap.SelectComponent(sComponent);
                     }
 
                     this.install.StateBagValueSet("InstallOverTop", bQuiet);
@@ -1646,9 +1639,9 @@ namespace Extractor
             }
 
 
-            bool bBack = map.Errors == 0;
+            bool bSucceeded = map.Errors == 0;
 
-            if (enInstall == install.InstallAction.Install && !bBack && map.rollbackonfail)
+            if (enInstall == install.InstallAction.Install && !bSucceeded && map.rollbackonfail)
             {
                 install.AskEventArgs args = new install.AskEventArgs("There were errors upon install, do you want to clean the failed install?");
                 install_Ask(this, args);
@@ -1666,7 +1659,7 @@ namespace Extractor
                 }
             }
 
-            return bBack;
+            return bSucceeded;
         }
 
         #endregion
