@@ -195,8 +195,7 @@ namespace Extractor
 					{
 						// Folders live under the site's Root virtual directory. siteParent.Parent
 						// is the site node, and its name is the numeric id returned below.
-						DirectoryEntry Root = site.Children.Find("Root", "IIsWebVirtualDir");
-						siteParent = Root;
+						siteParent = site.Children.Find("Root", "IIsWebVirtualDir");
 						break;
 					}
 				}
@@ -317,9 +316,7 @@ namespace Extractor
 				if(site.SchemaClassName == "IIsWebServer")
 				{
 					iCurrentIdentifier = Convert.ToInt32(site.Name);
-					if(iLargestSiteIdentifier > iCurrentIdentifier)
-					{}
-					else
+					if(iCurrentIdentifier >= iLargestSiteIdentifier)
 					{
 						iLargestSiteIdentifier = iCurrentIdentifier + 1;
 					}
@@ -391,22 +388,22 @@ namespace Extractor
 		{
 			if(fw != FrameworkVersion.None)
 			{
-				string v1 = "1.0.3705";
-				string v2 = "1.1.4322";
-				string v3 = "2.0.50727";
-				string v4 = "4.0.30319";
+				string v1_0 = "1.0.3705";
+				string v1_1 = "1.1.4322";
+				string v2_0 = "2.0.50727";
+				string v4_0 = "4.0.30319";
 				for(int i=0;i<site.Properties["ScriptMaps"].Count;++i)
 				{
 					if(fw == FrameworkVersion.v2_0)
 					{
-						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v1, v3);
-						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v2, v3);
+						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v1_0, v2_0);
+						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v1_1, v2_0);
 					}
 					else if(fw == FrameworkVersion.v4_0)
 					{
-						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v1, v4);
-						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v2, v4);
-						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v3, v4);
+						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v1_0, v4_0);
+						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v1_1, v4_0);
+						site.Properties["ScriptMaps"][i] = site.Properties["ScriptMaps"][i].ToString().Replace(v2_0, v4_0);
 					}
 				}
 			}

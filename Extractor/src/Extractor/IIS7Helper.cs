@@ -190,7 +190,7 @@ namespace Extractor
 			if(privCreateApplicationFolder(sm, ref siteParent, sApplicationFolderName, sSitePhysicalFileRoot, fw))
 			{
 				sm.CommitChanges();
-				return (int)siteParent.Id;
+				return siteParent.Id;
 			}
 			else
 				return -1;
@@ -243,7 +243,7 @@ namespace Extractor
 				}
 			}
 
-			si.SiteID = (long)site.Id;
+			si.SiteID = site.Id;
 			bool foundIt = false;
 			foreach(Application app in site.Applications)
 			{
@@ -279,7 +279,7 @@ namespace Extractor
 			EnsureDotNetVersion(serverManager, site.Applications["/"], fw);
 
 			serverManager.CommitChanges();
-			return (int)site.Id;
+			return site.Id;
 		}
 
 		/// <summary>
