@@ -175,7 +175,7 @@ namespace Extractor
                 ctrl.Name = p.name;
                 // The type stored in Tag tells SyncToObject how to read this control back.
                 ctrl.Tag = p.type;
-                ctrl.Anchor = ((AnchorStyles)((AnchorStyles.Left|AnchorStyles.Right)));
+                ctrl.Anchor = AnchorStyles.Left | AnchorStyles.Right;
                 ctrl.Margin = new Padding(0);
                 ctrl.Size = new System.Drawing.Size(350, 20);
                 // Tab order within a row is label first, then editor.
@@ -242,8 +242,7 @@ namespace Extractor
                         vals.Add(ctrl.Name, ctrl.Text);
                         break;
                     case parameter.enmParameterType.passwordenc:
-                        string sEnc = install.ParameterEncryptor.Encrypt(ctrl.Text);
-                        vals.Add(ctrl.Name, sEnc);
+                        vals.Add(ctrl.Name, install.ParameterEncryptor.Encrypt(ctrl.Text));
                         break;
                 }
             }

@@ -36,13 +36,13 @@ namespace Extractor
                             // The input is split on commas before parsing, so combined rights can
                             // only be given as a number. Every rule is inherited by both
                             // subfolders and files.
-                            FileSystemAccessRule dir = new FileSystemAccessRule(ps[0],
+                            FileSystemAccessRule rule = new FileSystemAccessRule(ps[0],
                                                                                 (FileSystemRights)Enum.Parse(typeof(FileSystemRights), ps[1]),
                                                                                     InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                                                         PropagationFlags.None,
                                                                                             (AccessControlType)Enum.Parse(typeof(AccessControlType), ps[2]));
 
-                            Security.Add(dir);
+                            Security.Add(rule);
 
                         }
                     }
