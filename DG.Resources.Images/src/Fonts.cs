@@ -51,16 +51,13 @@ namespace DG.Resources
       }
       public static Font EmbeddedFont(string sName, float emSize)
       {
-
+          foreach (FontFamily family in pfc.Families)
           {
-              foreach (FontFamily family in pfc.Families)
+              // The match is exact and case-sensitive, and it compares against the family name
+              // stored inside the font file, not the resource file name.
+              if (family.Name == sName)
               {
-                  // The match is exact and case-sensitive, and it compares against the family name
-                  // stored inside the font file, not the resource file name.
-                  if (family.Name == sName)
-                  {
-                      return new Font(family, emSize);
-                  }
+                  return new Font(family, emSize);
               }
           }
           // Names not found in the collection go to the installed system fonts.

@@ -426,7 +426,7 @@ namespace DG.Resources
     static public void LocalizeInit(string sParent, object obj)
     {
       if (obj is Form) {
-        LocalizeInit(sParent, (Control)((Form)obj));
+        LocalizeInit(sParent, (Form)obj);
       }
     }
 
@@ -450,7 +450,7 @@ namespace DG.Resources
     static public void LocalizeCommit(object obj)
     {
       if (obj is Form) {
-        LocalizeCommit((Control)(Form)obj);
+        LocalizeCommit((Form)obj);
       }
     }
 
@@ -486,7 +486,7 @@ namespace DG.Resources
         if (File.Exists(sConfigFile)) {
 
           // Load the config file into memory
-          using (stream = (Stream)File.Open(sConfigFile, FileMode.Open, FileAccess.Read))
+          using (stream = File.Open(sConfigFile, FileMode.Open, FileAccess.Read))
           {
 
             // now pull the form off the stream and use it to make the changes

@@ -907,7 +907,7 @@ namespace DG.Resources
             string sCurrentCultureName = Global.CurrentResourceCultureName;
             // Walks from the current resource culture toward its base until a manager yields the
             // key or GetBaseCulture returns "", e.g. en-IE, en-GB, en-US, then stop.
-            while (!bFoundKey && bContinueRMable != false)
+            while (!bFoundKey && bContinueRMable)
             {
                 ResourceManager rm = GetRM(lib, sCurrentCultureName);
 
@@ -1120,7 +1120,7 @@ namespace DG.Resources
                     {
                         // Managers are cached per culture and library and never replaced, so
                         // repeated lookups after a culture change reuse what was loaded first.
-                        _dctCommonRM.Add(sCurrentCulture, LoadRm(sCurrentCulture, ((Enum)enResourceLib).ToString()));
+                        _dctCommonRM.Add(sCurrentCulture, LoadRm(sCurrentCulture, enResourceLib.ToString()));
                     }
                     return _dctCommonRM[sCurrentCulture];
 
@@ -1128,7 +1128,7 @@ namespace DG.Resources
                     //check if key is there first
                     if (!_dctMessageRM.ContainsKey(sCurrentCulture))
                     {
-                        _dctMessageRM.Add(sCurrentCulture, LoadRm(sCurrentCulture, ((Enum)enResourceLib).ToString()));
+                        _dctMessageRM.Add(sCurrentCulture, LoadRm(sCurrentCulture, enResourceLib.ToString()));
                     }
                     return _dctMessageRM[sCurrentCulture];
 
@@ -1136,7 +1136,7 @@ namespace DG.Resources
                     //check if key is there first
                     if (!_dctErrorRM.ContainsKey(sCurrentCulture))
                     {
-                        _dctErrorRM.Add(sCurrentCulture, LoadRm(sCurrentCulture, ((Enum)enResourceLib).ToString()));
+                        _dctErrorRM.Add(sCurrentCulture, LoadRm(sCurrentCulture, enResourceLib.ToString()));
                     }
                     return _dctErrorRM[sCurrentCulture];
 
