@@ -156,7 +156,7 @@ namespace Extractor
                 chkShortcutMenu.Checked = true;
                 chkShortcutQuick.Checked = false;
 
-                this.SwapPanel(0);
+                this.SwapPanel(PANEL_START);
             }
             catch (Exception ex)
             {
@@ -934,7 +934,7 @@ namespace Extractor
 
             // Hide the old panel
             _lstWizardPanels[_iCurrentPanel].Visible = false;
-            if (iNextPanel == 0)
+            if (iNextPanel == PANEL_START)
             {
                 this.cmdBack.Visible = false;
                 this.cmdNext.Text = install.GetString("next", "Next >>");
