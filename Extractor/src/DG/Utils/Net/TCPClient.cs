@@ -4,7 +4,7 @@ using DG.Utils.Net.DGServer;
 
 namespace DG.Utils.Net
 {
-    /// <summary>Sends one DG message a connection and reads the server's response.</summary>
+    /// <summary>Sends one DG message per connection and reads the server's response.</summary>
     class TCPClient
     {
         private string _sHost = "";
